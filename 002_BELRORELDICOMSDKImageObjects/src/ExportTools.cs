@@ -124,7 +124,7 @@ namespace BELROREL.DICOMSDK.ImageObjects
 							// Success is judged by whether the MP4 exists afterwards, since the
 							// converter reports nothing back; an older file at that path would
 							// also count.
-							ConvertToMove(tempFileName, outFileName);
+							ConvertToMove(tempFileName, outFilePath);
 							result = File.Exists(outFileName);
 						}
 						break;
@@ -292,7 +292,7 @@ namespace BELROREL.DICOMSDK.ImageObjects
 
 		private static string CreateTempPath()
 		{
-			var tempPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\') + "\\" + "ExportTempPath";
+			var tempPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ExportTempPath");
 			if (!Directory.Exists(tempPath))
 				Directory.CreateDirectory(tempPath);
 			return tempPath;

@@ -1,0 +1,9 @@
+namespace BELROREL.DICOMSDK.Common
+{
+    public enum QueryLevels
+    {
+        Study,
+        Series,
+        Image
+    }
+}
