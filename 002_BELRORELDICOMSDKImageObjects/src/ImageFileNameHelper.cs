@@ -81,7 +81,11 @@ namespace BELROREL.DICOMSDK.ImageObjects
 				pos = origString.IndexOf(PatternEndChar, index);
 				//如果已到查找范围最大值
 				if (pos < 0 || pos > lastIndex || pos < index)
+				{
+					// Back to the unmatched '[', so that it is copied with the rest.
+					index--;
 					break;
+				}
 				// 得到模板
 				var tempStr = origString.Substring(index, pos - index);
 
