@@ -119,7 +119,7 @@ namespace BELROREL.DICOMSDK.Tests
             Assert.Equal("PID1", first.GetString(0x00100020));
 
             collection.Dispose();
-            Assert.Equal(0, collection.Count);
+            Assert.Empty(collection);
             Assert.Equal("PID2", clones[0].GetString(0x00100020));
         }
 

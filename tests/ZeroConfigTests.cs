@@ -181,7 +181,7 @@ namespace BELROREL.DICOMSDK.Tests
             Assert.False(copies.Exist(new FlyCopyNode { ServiceName = "Copy A " }));
             Assert.True(copies.Update(probe));
             Assert.Same(probe, copies.Get(probe));
-            Assert.Equal(1, copies.Count);
+            Assert.Single(copies);
 
             var logins = new LoginZeroConfigControler().Query();
             Assert.True(logins.Exist(new ZeroConfigNode { ServiceName = "Login B" }));
