@@ -89,7 +89,17 @@ namespace BELROREL.DICOMSDK.Tests
         [Fact]
         public void ExportToMoveWritesAnMp4()
         {
-            Assert.True(ExportTools.ExportToMove(Multi, Out("m.mp4"), 1, -1, -1));
+            // A relative name is taken from the current folder, not from the converter's.
+            var current = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = _output;
+            try
+            {
+                Assert.True(ExportTools.ExportToMove(Multi, "m.mp4", 1, -1, -1));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = current;
+            }
             Assert.Equal("ftyp", Encoding.ASCII.GetString(File.ReadAllBytes(Out("m.mp4")), 4, 4));
         }
 
