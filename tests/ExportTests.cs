@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using BELROREL.DICOM;
 using BELROREL.DICOMSDK.ImageObjects;
 using Xunit;
@@ -154,9 +155,26 @@ namespace BELROREL.DICOMSDK.Tests
             Assert.True(ExportTools.ExportToImage(Out("1.2.840.10008.1.2.4.70.dcm"), Out("j.bmp"), -1, -1));
             using (var image = new Bitmap(Out("j.bmp")))
                 Assert.Equal(160, image.GetPixel(40, 40).R);
-            // JPEG 2000 can't be made: nothing is written and the check fails.
-            Assert.False(ExportTools.ExportToDicom(Single, Out("j2k.dcm"), "1.2.840.10008.1.2.4.90", false, false));
-            Assert.False(File.Exists(Out("j2k.dcm")));
+            // A UID that isn't a transfer syntax: nothing is written and the check fails.
+            Assert.False(ExportTools.ExportToDicom(Single, Out("bogus.dcm"), "1.2.3.bogus", false, false));
+            Assert.False(File.Exists(Out("bogus.dcm")));
+        }
+
+        [Fact]
+        public void ExportToDicomWritesJpeg2000ACodestreamAFrame()
+        {
+            foreach (var uid in new[] { "1.2.840.10008.1.2.4.90", "1.2.840.10008.1.2.4.91" })
+            {
+                Assert.True(ExportTools.ExportToDicom(Multi, Out(uid + ".dcm"), uid, false, false));
+                var text = Encoding.GetEncoding(28591).GetString(File.ReadAllBytes(Out(uid + ".dcm")));
+                Assert.Contains(uid + "\0", text.Substring(0, 300));
+                // The pixel data: an empty offset table, then one J2K codestream a frame.
+                var pixels = text.Substring(text.IndexOf("\xE0\x7F\x10\x00OB"));
+                Assert.StartsWith("\xE0\x7F\x10\x00OB\0\0\xFF\xFF\xFF\xFF\xFE\xFF\x00\xE0\0\0\0\0", pixels);
+                Assert.Equal(3, Regex.Matches(pixels, "\xFE\xFF\x00\xE0....\xFF\x4F\xFF\x51", RegexOptions.Singleline).Count);
+            }
+            Assert.Equal("01", new ImageFile(Out("1.2.840.10008.1.2.4.91.dcm")).GetString(0x00282110));
+            Assert.Null(new ImageFile(Out("1.2.840.10008.1.2.4.90.dcm")).GetString(0x00282110));
         }
 
         [Fact]
