@@ -7,6 +7,7 @@
 #include "dcmtk/dcmdata/dcpxitem.h"
 #include "dcmtk/dcmjpeg/djdecode.h"
 #include "dcmtk/dcmjpeg/djencode.h"
+#include "dcmtk/dcmimage/diregist.h" // colour images for the lossy JPEG encoders
 #include <openjpeg.h>
 #include <string>
 #include <vector>
