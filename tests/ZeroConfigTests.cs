@@ -80,8 +80,8 @@ namespace BELROREL.DICOMSDK.Tests
             Assert.False(remote.IsOnLine);
 
             var login = new LoginZeroConfigControler();
-            Assert.Equal("Login A", login.QueryLocal().Cast<ZeroConfigNode>().Single().ServiceName);
-            Assert.Equal("Login B", login.QueryRemote().Cast<ZeroConfigNode>().Single().ServiceName);
+            Assert.Equal("Login A", login.QueryLocal().Cast<LoginNode>().Single().ServiceName);
+            Assert.Equal("Login B", login.QueryRemote().Cast<LoginNode>().Single().ServiceName);
             Assert.Empty(new FlyCopyNodeZeroConfigControler().QueryRemote());
         }
 
@@ -102,7 +102,7 @@ namespace BELROREL.DICOMSDK.Tests
         }
 
         [Fact]
-        public void LoginServersComeAsLoginNodesFromQueryAndAsPlainNodesFromLocalQueries()
+        public void LoginServersComeAsLoginNodesFromEveryQuery()
         {
             var controler = new LoginZeroConfigControler();
             Assert.True(controler.Confirm());
@@ -113,9 +113,13 @@ namespace BELROREL.DICOMSDK.Tests
             Assert.Equal(@"D:\Login", nodes[0].SystemPath);
             Assert.Equal("LS-2", nodes[1].BUSID);
 
-            var local = controler.QueryLocal().Cast<object>().Single();
-            Assert.IsType<ZeroConfigNode>(local);
-            Assert.Equal("6401", ((ZeroConfigNode)local).TCPPort);
+            // The local and remote lists are filled from the announcements too, and can be searched.
+            var local = controler.QueryLocal();
+            var probe = new ZeroConfigNode { ServiceName = "Login A" };
+            Assert.True(local.Exist(probe));
+            Assert.Equal(@"D:\Login", local.Get(probe).SystemPath);
+            Assert.Equal("6401", local.Get(probe).TCPPort);
+            Assert.Equal("LS-2", controler.QueryRemote().Get(new ZeroConfigNode { ServiceName = "Login B" }).BUSID);
         }
 
         [Fact]
@@ -154,6 +158,9 @@ namespace BELROREL.DICOMSDK.Tests
             Assert.Equal("FlyCopyServer\r\n***.*.0.1", copy.ToDescriptionString());
 
             Assert.Equal("login-a", new LoginZeroConfigControler().Query().Cast<LoginNode>().First().ToString());
+
+            // An address without dots, such as IPv6, is masked whole.
+            Assert.Equal("*******", new FlyViewerNode { IPAddress = "fe80::1" }.ToString());
         }
 
         [Fact]

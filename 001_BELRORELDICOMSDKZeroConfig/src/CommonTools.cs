@@ -9,7 +9,7 @@ namespace BELROREL.DICOMSDK.ZeroConfig
       var maskAddress = "";
       var splitAddress = ipAddress.Split('.');
 
-      for (var i = 0; i < 2; i++)
+      for (var i = 0; i < 2 && i < splitAddress.Length; i++)
       {
         splitAddress[i] = "".PadLeft(splitAddress[i].Length, '*');
       }

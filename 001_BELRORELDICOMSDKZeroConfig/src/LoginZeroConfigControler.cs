@@ -15,10 +15,6 @@ namespace BELROREL.DICOMSDK.ZeroConfig
 
     public string TypeID { get; private set; }
 
-    /// <summary>
-    /// Only Query builds LoginNode objects; the local and remote queries below add plain
-    /// ZeroConfigNode objects to the same collection type.
-    /// </summary>
     public LoginZeroConfigNodeCollection Query()
     {
       var results = new LoginZeroConfigNodeCollection();
@@ -56,8 +52,7 @@ namespace BELROREL.DICOMSDK.ZeroConfig
 
       foreach (var item in result)
       {
-        // Builds a ZeroConfigNode, so no JSON fields are read for these results.
-        var info = new ZeroConfigNode(item);
+        var info = new LoginNode(item);
         results.Add(info);
       }
       return results;
@@ -85,7 +80,7 @@ namespace BELROREL.DICOMSDK.ZeroConfig
 
       foreach (var item in result)
       {
-        var info = new ZeroConfigNode(item);
+        var info = new LoginNode(item);
         results.Add(info);
       }
       return results;
