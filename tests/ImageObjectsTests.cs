@@ -27,7 +27,11 @@ namespace BELROREL.DICOMSDK.Tests
             Assert.Equal("7", new SeriesCollection(holders).Single().SeriesNumber);
             Assert.Equal("OT", image.Modality);
             Assert.Equal("1.2.826.0.1.3680043.10.999.1.3", image.SOPInstanceUID);
-            Assert.Equal("08:30:15", image.AcquisitionTime);
+            // The series and the acquisition have dates and times of their own.
+            Assert.Equal("2026-12-02", image.SeriesDate);
+            Assert.Equal("09:15:00", image.SeriesTime);
+            Assert.Equal("2026-12-03", image.AcquisitionDate);
+            Assert.Equal("10:15:30", image.AcquisitionTime);
             // Absent elements read as "".
             Assert.Equal("", image.PatientAge);
             Assert.Equal("", image.WindowWidth);
@@ -44,9 +48,9 @@ namespace BELROREL.DICOMSDK.Tests
             Assert.Equal("", study.StudyDate);
             Assert.Equal("07:45:00", study.StudyTime);
 
-            holder.SetString(0x00080030, "101112.250");
+            holder.SetString(0x00080031, "101112.250");
             Assert.Equal("10:11:12", new Series(holder).SeriesTime);
-            holder.SetString(0x00080030, "");
+            holder.SetString(0x00080032, "");
             Assert.Equal("", new Images(holder).AcquisitionTime);
         }
 

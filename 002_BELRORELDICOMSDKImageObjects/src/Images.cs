@@ -22,11 +22,11 @@ namespace BELROREL.DICOMSDK.ImageObjects
         /// <summary>
         /// 图像采集日期
         /// </summary>
-        public string AcquisitionDate { get { var temp = DateTimeConverter.ToDate(GetString(0x080020)); if (temp == DateTime.MinValue) { return ""; } return temp.ToString("yyyy-MM-dd"); } }
+        public string AcquisitionDate { get { var temp = DateTimeConverter.ToDate(GetString(0x080022)); if (temp == DateTime.MinValue) { return ""; } return temp.ToString("yyyy-MM-dd"); } }
         /// <summary>
         /// 图片采集时间
         /// </summary>
-        public string AcquisitionTime { get { var temp = DateTimeConverter.ToTime(GetString(0x080030)); if (temp == DateTime.MinValue) { return ""; } return temp.ToString("HH:mm:ss"); } }
+        public string AcquisitionTime { get { var temp = DateTimeConverter.ToTime(GetString(0x080032)); if (temp == DateTime.MinValue) { return ""; } return temp.ToString("HH:mm:ss"); } }
         /// <summary>
         /// 设备机构名称
         /// </summary>

@@ -25,11 +25,11 @@ namespace BELROREL.DICOMSDK.ImageObjects
         /// <summary>
         /// 系列图像的日期
         /// </summary>
-        public string SeriesDate { get { var temp = DateTimeConverter.ToDate(GetString(0x080020)); if (temp == DateTime.MinValue) { return ""; } return temp.ToString("yyyy-MM-dd"); } }
+        public string SeriesDate { get { var temp = DateTimeConverter.ToDate(GetString(0x080021)); if (temp == DateTime.MinValue) { return ""; } return temp.ToString("yyyy-MM-dd"); } }
         /// <summary>
         /// 系列图像的时间
         /// </summary>
-        public string SeriesTime { get { var temp = DateTimeConverter.ToTime(GetString(0x080030)); if (temp == DateTime.MinValue) { return ""; } return temp.ToString("HH:mm:ss"); } }
+        public string SeriesTime { get { var temp = DateTimeConverter.ToTime(GetString(0x080031)); if (temp == DateTime.MinValue) { return ""; } return temp.ToString("HH:mm:ss"); } }
         /// <summary>
         /// 与系列相关的实例总数
         /// </summary>
