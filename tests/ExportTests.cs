@@ -117,6 +117,10 @@ namespace BELROREL.DICOMSDK.Tests
             Assert.Equal("Unknown Output Extension", ExportTools.ErrorDescription);
             Assert.False(ExportTools.ExportToMove(Out("missing.dcm"), Out("m.avi"), 1, -1, -1));
             Assert.StartsWith("Input File Name [", ExportTools.ErrorDescription);
+            // A file that can't be rendered gives no frames and no movie.
+            File.WriteAllText(Out("text.dcm"), "not a DICOM file");
+            Assert.False(ExportTools.ExportToMove(Out("text.dcm"), Out("t.avi"), 1, -1, -1));
+            Assert.False(File.Exists(Out("t.avi")));
         }
 
         [Fact]
@@ -158,6 +162,8 @@ namespace BELROREL.DICOMSDK.Tests
             // A UID that isn't a transfer syntax: nothing is written and the check fails.
             Assert.False(ExportTools.ExportToDicom(Single, Out("bogus.dcm"), "1.2.3.bogus", false, false));
             Assert.False(File.Exists(Out("bogus.dcm")));
+            // Nor does an older conforming file at the output name count as success.
+            Assert.False(ExportTools.ExportToDicom(Single, Out("1.2.840.10008.1.2.dcm"), "1.2.3.bogus", false, false));
         }
 
         [Fact]

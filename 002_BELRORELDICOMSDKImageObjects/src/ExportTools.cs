@@ -122,8 +122,9 @@ namespace BELROREL.DICOMSDK.ImageObjects
 						if (result)
 						{
 							// Success is judged by whether the MP4 exists afterwards, since the
-							// converter reports nothing back; an older file at that path would
-							// also count.
+							// converter reports nothing back; an older file at that path is
+							// deleted first so that it can't count.
+							File.Delete(outFilePath);
 							ConvertToMove(tempFileName, outFilePath);
 							result = File.Exists(outFileName);
 						}
@@ -219,9 +220,9 @@ namespace BELROREL.DICOMSDK.ImageObjects
 			else
 				sortFiles = files;
 
-			// The AVI is built even if the bitmap step failed; an empty folder makes imageFiles[0]
-			// throw.
-			CreateAvi(sortFiles, frameRate, outFileName);
+			// The AVI is built only from the frames of a successful bitmap step.
+			if (result)
+				CreateAvi(sortFiles, frameRate, outFileName);
 			Trace.WriteLine("End CreateAVIFileByBMP");
 			// Only the bitmap conversion result is returned, not whether the AVI was written.
 			return result;
@@ -232,18 +233,26 @@ namespace BELROREL.DICOMSDK.ImageObjects
 			Trace.WriteLine("Call CreateAvi(string[] imageFiles:" + imageFiles.Length + ",double frameRate:" + frameRate +
 			                ",string outFileName:" + outFileName + ")");
 			var manager = new AviManager(outFileName, false);
-			// The first frame defines the stream's size and format; later frames are added to that
-			// stream.
-			var videostream = manager.AddVideoStream(true, frameRate, new Bitmap(imageFiles[0]));
-			for (var i = 1; i < imageFiles.Length; i++)
+			try
 			{
-				Trace.WriteLine(string.Format("AddFrame To Avi({1}/{2}), FileName:{0}", imageFiles[i], i,
-					imageFiles.Length));
-				var image = new Bitmap(imageFiles[i]);
-				videostream.AddFrame(image);
-				image.Dispose();
+				// The first frame defines the stream's size and format; later frames are added to that
+				// stream.
+				var firstFrame = new Bitmap(imageFiles[0]);
+				var videostream = manager.AddVideoStream(true, frameRate, firstFrame);
+				firstFrame.Dispose();
+				for (var i = 1; i < imageFiles.Length; i++)
+				{
+					Trace.WriteLine(string.Format("AddFrame To Avi({1}/{2}), FileName:{0}", imageFiles[i], i,
+						imageFiles.Length));
+					var image = new Bitmap(imageFiles[i]);
+					videostream.AddFrame(image);
+					image.Dispose();
+				}
 			}
-			manager.Close();
+			finally
+			{
+				manager.Close();
+			}
 			Trace.WriteLine("End Create Avi File");
 		}
 
@@ -285,7 +294,8 @@ namespace BELROREL.DICOMSDK.ImageObjects
 			else
 				sortFiles = files;
 
-			CreateAvi(sortFiles, frameRate, outFileName);
+			if (result)
+				CreateAvi(sortFiles, frameRate, outFileName);
 
 			return result;
 		}
@@ -329,7 +339,7 @@ namespace BELROREL.DICOMSDK.ImageObjects
 				result = file.SaveToFile(outFileName);
 			// Without anonymization the output must keep the patient ID and all three instance
 			// UIDs; anonymization replaces them, so the check is skipped.
-			if (!anonymous)
+			if (result && !anonymous)
 				result = ImageFile.CheckConforming(inFileName, outFileName);
 			return result;
 		}
