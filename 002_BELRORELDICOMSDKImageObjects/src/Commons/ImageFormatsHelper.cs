@@ -58,6 +58,7 @@ namespace BELROREL.DICOMSDK.ImageObjects.Commons
                 case "png":
                     return ImageFormats.Png;
                 case "tif":
+                case "tiff":
                     return ImageFormats.Tiff;
                 case "wmf":
                     return ImageFormats.Wmf;
